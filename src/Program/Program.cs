@@ -146,7 +146,7 @@ namespace JassOptimizer {
             stopwatch.Stop();
             timeGenerate = stopwatch.ElapsedMilliseconds;
             int charsOut = unoptimized.Length;
-            string outputName = Path.GetDirectoryName(inputName) + "\\" + Path.GetFileNameWithoutExtension(inputName) + "_optimized.j";
+            string outputName = Path.Combine(Path.GetDirectoryName(inputName), Path.GetFileNameWithoutExtension(inputName) + "_optimized.j");
             try {
                 File.WriteAllText(outputName, unoptimized, System.Text.Encoding.UTF8);
                 outputLength = new FileInfo(outputName).Length;
