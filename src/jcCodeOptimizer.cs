@@ -194,13 +194,18 @@ namespace JassOptimizer
                             if (tar.Parameters != null && tar.Parameters.Length > 0)
                             {
                                 int subBracketsCount = 0;
-                                bool lineFound = true;
+                                bool lineFound = false;
                                 cline.Clear();
                                 cline.Add("call");
 
-                                for (int j = usedFunctionPos + 1; j < f.Code[i].Words.Length; ++j)
+                                for (int j = usedFunctionPos + 2; j < f.Code[i].Words.Length; ++j)
                                 {
                                     string word = f.Code[i].Words[j];
+                                    if (ig.ContainsKey(word))
+                                        word = ig[word];
+                                    //outside of a call only the name of the next call is kept
+                                    if (subBracketsCount == 0 && cline.Count == 1 && !(j + 1 < f.Code[i].Words.Length && f.Code[i].Words[j + 1] == "(" && NoSpecialChars(word)))
+                                        continue;
                                     cline.Add(word);
                                     if (word == "(")
                                     {

@@ -54,7 +54,7 @@ namespace JassOptimizer
                     string s_sub = "";
                     for (int i = 0; i < function.Parameters.Length; ++i)
                         s_sub = s_sub + ", " + function.Parameters[i].Type + " " + function.Parameters[i].Name;
-                    s_function = s_function + s_sub.Substring(2);
+                    s_function = s_function + s_sub.Substring(2) + " ";
                 }
 
                 s_function = s_function + jcCode.RETURNS + " " + function.ReturnType + Environment.NewLine;

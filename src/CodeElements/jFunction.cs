@@ -152,6 +152,10 @@ namespace JassOptimizer.CodeElements
                     parameter.Add(words[i]);
                 ++i;
             }
+            if (parameter.Count == 2)
+                lParameter.Add(new jcParameter(parameter[0], parameter[1]));
+            if (lParameter.Count > 0)
+                this.Parameters = lParameter.ToArray();
             ++i;
 
             this.ReturnType = words[i];
