@@ -1,16 +1,19 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using JassOptimizer.CodeElements;
 using Xunit;
 
 namespace JassOptimizer.Tests {
     public class OptimizeTests {
-        private static string[] Optimize(string script) {
+        private static string Optimize(string script) {
             jcCodeOptimizer optimized = new jcCodeOptimizer(new jcCode(new jcParser(script)));
-            return jcGenerator.Generate(optimized.Globals, optimized.Functions).Split(Environment.NewLine);
+            jcDesobjusificator desobjusificated = new jcDesobjusificator(optimized.Globals, optimized.Functions);
+            return jcGenerator.Generate(desobjusificated.Globals, desobjusificated.Functions).Replace(Environment.NewLine, "\n");
         }
         [Fact]
-        public void DropsUnusedAndInlinesConstants() {
-            string[] output = Optimize(@"globals
+        public void DropsUnusedInlinesConstantsAndShortensNames() {
+            string output = Optimize(@"globals
     constant integer MAX_UNITS = 12 // the most
     integer udg_Count = 0
     real udg_Unused = 1.0
@@ -25,22 +28,20 @@ function main takes nothing returns nothing
     set udg_Count = Add(udg_Count, MAX_UNITS)
 endfunction
 ");
-            Assert.Equal(new[] {
-                "globals",
-                "integer udg_Count = 0",
-                "endglobals",
-                "function Add takes integer amount, integer times returns integer",
-                "return amount * times",
-                "endfunction",
-                "function main takes nothing returns nothing",
-                "set udg_Count = Add ( udg_Count , 12 )",
-                "endfunction",
-                ""
-            }, output);
+            Assert.Matches(@"^globals
+integer ([a-zA-Z]) = 0
+endglobals
+function ([a-zA-Z]) takes integer amount, integer times returns integer
+return amount \* times
+endfunction
+function main takes nothing returns nothing
+set \1 = \2 \( \1 , 12 \)
+endfunction
+$", output);
         }
         [Fact]
         public void KeepsOnlyTheCallsInTheArgumentsOfADroppedCall() {
-            string[] output = Optimize(@"globals
+            string output = Optimize(@"globals
     constant integer MAX_UNITS = 12
     integer udg_Count = 0
 endglobals
@@ -52,14 +53,75 @@ function main takes nothing returns nothing
     call DoNothing(udg_Count + GetRandomInt(0, 1), I2R(GetRandomInt(2, 3)))
 endfunction
 ");
-            Assert.Equal(new[] {
-                "function main takes nothing returns nothing",
-                "call GetRandomInt ( 1 , 12 )",
-                "call GetRandomInt ( 0 , 1 )",
-                "call I2R ( GetRandomInt ( 2 , 3 ) )",
-                "endfunction",
-                ""
-            }, output[3..]);
+            Assert.EndsWith(@"
+function main takes nothing returns nothing
+call GetRandomInt ( 1 , 12 )
+call GetRandomInt ( 0 , 1 )
+call I2R ( GetRandomInt ( 2 , 3 ) )
+endfunction
+", output);
+        }
+        [Fact]
+        public void RenamesNothingWhenNothingIsLeftToRename() {
+            Assert.Equal(@"globals
+endglobals
+function main takes nothing returns nothing
+call BJDebugMsg ( ""hi"" )
+endfunction
+", Optimize(@"globals
+    integer udg_Unused = 0
+endglobals
+function main takes nothing returns nothing
+    call BJDebugMsg(""hi"")
+endfunction
+"));
+        }
+        [Fact]
+        public void KeepsTheNamesOfParametersAndMain() {
+            string output = Optimize(@"globals
+endglobals
+function Kill takes unit u returns nothing
+    call KillUnit(u)
+endfunction
+function Spawn takes nothing returns nothing
+    local unit u = CreateUnit(Player(0), 'hfoo', 0.0, 0.0, 270.0)
+    call Kill(u)
+endfunction
+function main takes nothing returns nothing
+    call ExecuteFunc(""Spawn"")
+    call ExecuteFunc(""main"")
+endfunction
+");
+            Assert.Matches(@"^globals
+endglobals
+function ([a-zA-Z]) takes unit u returns nothing
+call KillUnit \( u \)
+endfunction
+function ([a-zA-Z]) takes nothing returns nothing
+local unit ([a-zA-Z]) = CreateUnit \( Player \( 0 \) , 'hfoo' , 0.0 , 0.0 , 270.0 \)
+call \1 \( \3 \)
+endfunction
+function main takes nothing returns nothing
+call ExecuteFunc \( ""\2"" \)
+call ExecuteFunc \( ""main"" \)
+endfunction
+$", output);
+        }
+        [Fact]
+        public void NewNamesAreNoKeywordsNorParameters() {
+            Dictionary<string, jcGlobal> globals = new Dictionary<string, jcGlobal>();
+            for (int t = 0; t < 2699; t++) {
+                globals.Add("udg_G" + t, new jcGlobal(false, "integer", false, "udg_G" + t, null));
+            }
+            Dictionary<string, jcFunction> functions = new Dictionary<string, jcFunction>();
+            functions.Add("F", new jcFunction(false, "F", new[] { new jcFunction.jcParameter("integer", "ab") }, "nothing", null, (string[][])null));
+            jcDesobjusificator desobjusificated = new jcDesobjusificator(globals, functions);
+            List<string> names = desobjusificated.Globals.Keys.Concat(desobjusificated.Functions.Keys).ToList();
+            Assert.Equal(2700, names.Count);
+            Assert.All(names, name => Assert.Equal(2, name.Length));
+            Assert.DoesNotContain("if", names);
+            Assert.DoesNotContain("or", names);
+            Assert.DoesNotContain("ab", names);
         }
     }
 }

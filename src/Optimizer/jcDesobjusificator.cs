@@ -6,13 +6,18 @@ using JassOptimizer.CodeElements;
 
 namespace JassOptimizer {
     class jcDesobjusificator {
+        private static readonly string[] KEYWORDS = { "and", "array", "boolean", "call", "code", "constant", "debug", "else", "elseif", "endfunction", "endglobals", "endif", "endloop", "exitwhen", "extends", "false", "function", "globals", "handle", "if", "integer", "local", "loop", "native", "not", "nothing", "null", "or", "real", "return", "returns", "set", "string", "takes", "then", "true", "type" };
         public Dictionary<string, jcGlobal> Globals { get; private set; }
         public Dictionary<string, jcFunction> Functions { get; private set; }
         public jcDesobjusificator(Dictionary<string, jcGlobal> globals, Dictionary<string, jcFunction> functions) {
             this.Globals = new Dictionary<string, jcGlobal>();
             this.Functions = new Dictionary<string, jcFunction>();
             long n = globals.Count;
+            List<string> reserved = new List<string>(KEYWORDS);
             foreach (jcFunction a in functions.Values) {
+                if (a.Parameters != null) {
+                    reserved.AddRange(a.Parameters.Select(p => p.Name));
+                }
                 if (a.Name != "main" && a.Name != "config") {
                     n++;
                 }
@@ -20,27 +25,27 @@ namespace JassOptimizer {
                     n += a.Locals.Length;
                 }
             }
-            int power = Convert.ToInt32(Math.Log(n, Math.E) / Math.Log(52, Math.E));
+            int power = Convert.ToInt32(Math.Log(Math.Max(n, 1), Math.E) / Math.Log(52, Math.E));
             if (power < 1) {
                 power = 1;
             }
-            while (Math.Pow(52, power) <= n) {
+            while (Math.Pow(52, power) <= n + reserved.Count(r => r.Length == power)) {
                 power++;
             }
             StringDictionary renamed = new StringDictionary();
             foreach (jcGlobal global in globals.Values) {
                 if (!renamed.ContainsKey(global.Name)) {
-                    renamed.Add(global.Name, generateName(power, renamed));
+                    renamed.Add(global.Name, generateName(power, renamed, reserved));
                 }
             }
             foreach (jcFunction function in functions.Values) {
                 if (function.Name != "main" && function.Name != "config" && !renamed.ContainsKey(function.Name)) {
-                    renamed.Add(function.Name, generateName(power, renamed));
+                    renamed.Add(function.Name, generateName(power, renamed, reserved));
                 }
                 if (function.Locals != null && function.Locals.Length > 0) {
                     for (int t = 0; t < function.Locals.Length; t++) {
                         if (!renamed.ContainsKey(function.Locals[t].Name)) {
-                            renamed.Add(function.Locals[t].Name, generateName(power, renamed));
+                            renamed.Add(function.Locals[t].Name, generateName(power, renamed, reserved));
                         }
                     }
                 }
@@ -84,6 +89,10 @@ namespace JassOptimizer {
                     name = renamed[function.Name];
                 }
                 if (!this.Functions.ContainsKey(name)) {
+                    List<string> parameters = new List<string>();
+                    if (function.Parameters != null) {
+                        parameters.AddRange(function.Parameters.Select(p => p.Name));
+                    }
                     if (function.Locals != null && function.Locals.Length > 0) {
                         List<string> loc = new List<string>();
                         for (int t = 0; t < function.Locals.Length; t++) {
@@ -91,7 +100,7 @@ namespace JassOptimizer {
                             local = renamed[function.Locals[t].Name];
                             if (function.Locals[t].Default != null && function.Locals[t].Default.Length > 0) {
                                 for (int u = 0; u < function.Locals[t].Default.Length; u++) {
-                                    if (renamed.ContainsKey(function.Locals[t].Default[u])) {
+                                    if (renamed.ContainsKey(function.Locals[t].Default[u]) && !parameters.Contains(function.Locals[t].Default[u])) {
                                         loc.Add(renamed[function.Locals[t].Default[u]]);
                                     } else {
                                         loc.Add(function.Locals[t].Default[u]);
@@ -111,11 +120,11 @@ namespace JassOptimizer {
                             line.Clear();
                             if (function.Code[t].Words != null && function.Code[t].Words.Length > 0) {
                                 for (int u = 0; u < function.Code[t].Words.Length; u++) {
-                                    if (renamed.ContainsKey(function.Code[t].Words[u])) {
+                                    if (renamed.ContainsKey(function.Code[t].Words[u]) && !parameters.Contains(function.Code[t].Words[u])) {
                                         line.Add(renamed[function.Code[t].Words[u]]);
                                     } else if (function.Code[t].Words[u][0] == '\"' && function.Code[t].Words[u][function.Code[t].Words[u].Length - 1] == '\"') {
                                         func = function.Code[t].Words[u].Substring(1, function.Code[t].Words[u].Length - 2);
-                                        if (functions.ContainsKey(func)) {
+                                        if (functions.ContainsKey(func) && renamed.ContainsKey(func)) {
                                             line.Add("\"" + renamed[functions[func].Name] + "\"");
                                         } else {
                                             line.Add(function.Code[t].Words[u]);
@@ -144,7 +153,7 @@ namespace JassOptimizer {
                 }
             }
         }
-        private static string generateName(int length, StringDictionary used) {
+        private static string generateName(int length, StringDictionary used, List<string> reserved) {
             Random r = new Random();
             string result = "";
             do {
@@ -206,7 +215,7 @@ namespace JassOptimizer {
                         default: { t--; break; }
                     }
                 }
-            } while (used.ContainsValue(result) || used.ContainsKey(result));
+            } while (used.ContainsValue(result) || used.ContainsKey(result) || reserved.Contains(result));
             return result;
         }
     }

@@ -107,8 +107,10 @@ namespace JassOptimizer {
             stopwatch.Reset();
             stopwatch.Start();
             jcCodeOptimizer optimized;
+            jcDesobjusificator desobjusificated;
             try {
                 optimized = new jcCodeOptimizer(code);
+                desobjusificated = new jcDesobjusificator(optimized.Globals, optimized.Functions);
             } catch (System.Exception e) {
                 Console.WriteLine("Found error - please post the lines below:");
                 Console.WriteLine("Step:");
@@ -128,7 +130,7 @@ namespace JassOptimizer {
             stopwatch.Reset();
             stopwatch.Start();
             try {
-                unoptimized = jcGenerator.Generate(optimized.Globals, optimized.Functions);
+                unoptimized = jcGenerator.Generate(desobjusificated.Globals, desobjusificated.Functions);
             } catch (System.Exception e) {
                 Console.WriteLine("Found error - please post the lines below:");
                 Console.WriteLine("Step:");
