@@ -20,6 +20,7 @@ namespace JassOptimizer {
             if (String.IsNullOrEmpty(code)) {
                 throw new ArgumentNullException("can't find any code to parse");
             }
+            code += "\n";
             List<jcLine> lines = new List<jcLine>();
             jcLine line = null;
             string t = null;

@@ -1,7 +1,7 @@
 using Xunit;
 
 namespace JassOptimizer.Tests {
-    public class jcLineTests {
+    public class ParserTests {
         private static string[] Split(string line) {
             return new jcLine(line, 1).Words;
         }
@@ -17,6 +17,13 @@ namespace JassOptimizer.Tests {
             Assert.Equal(new[] { "call", "f", "(", "\"a \\\"b(c)\\\" d\"", ",", "'hfoo'", ",", "1.5", ",", ".5", ",", "$FF", ",", "0x1F", ")" },
                 Split("call f(\"a \\\"b(c)\\\" d\",'hfoo',1.5,.5,$FF,0x1F)"));
             Assert.Equal(new[] { "ExecuteFunc", "(", "\"Spawn\"", ")" }, Split("ExecuteFunc(\"Spawn\")"));
+        }
+        [Fact]
+        public void KeepsTheLastLineWithoutNewlineAndDropsComments() {
+            jcLine[] lines = new jcParser("globals // start\n\n  // note\nendglobals").Lines;
+            Assert.Equal(2, lines.Length);
+            Assert.Equal(new[] { "globals" }, lines[0].Words);
+            Assert.Equal(new[] { "endglobals" }, lines[1].Words);
         }
     }
 }
