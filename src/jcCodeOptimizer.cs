@@ -4,7 +4,6 @@ namespace JassOptimizer
 
     using System;
     using System.Collections.Generic;
-    using System.Collections.Specialized;
 
     internal class jcCodeOptimizer
     {
@@ -24,7 +23,7 @@ namespace JassOptimizer
             if (c == null)
                 throw new ArgumentNullException("can't optimize null-code");
 
-            StringDictionary inlineGlobal = new StringDictionary();
+            Dictionary<string, string> inlineGlobal = new Dictionary<string, string>();
             List<string> uselessFunctions = new List<string>();
             Dictionary<string, jcGlobal> globals = c.Globals;
             Dictionary<string, jcFunction> functions = c.Functions;
@@ -110,7 +109,7 @@ namespace JassOptimizer
             System.GC.Collect();
         }
 
-        private jcGlobal updateGlobal(jcGlobal g, StringDictionary ig)
+        private jcGlobal updateGlobal(jcGlobal g, Dictionary<string, string> ig)
         {
             List<string> def = new List<string>();
             if (g.Default != null && g.Default.Length > 0)
@@ -129,7 +128,7 @@ namespace JassOptimizer
             else
                 return new jcGlobal(g.Constant, g.Type, g.Array, g.Name, null);
         }
-        private jcFunction updateFunction(jcFunction f, StringDictionary ig, List<string> uf, Dictionary<string, jcFunction> origFunctions)
+        private jcFunction updateFunction(jcFunction f, Dictionary<string, string> ig, List<string> uf, Dictionary<string, jcFunction> origFunctions)
         {
             Dictionary<string, jcFunction.jcLocal> locals = new Dictionary<string, jcFunction.jcLocal>();
 

@@ -16,26 +16,28 @@ namespace JassOptimizer.Tests {
             string output = Optimize(@"globals
     constant integer MAX_UNITS = 12 // the most
     integer udg_Count = 0
+    integer udg_count = 1
     real udg_Unused = 1.0
 endglobals
 function Unused takes nothing returns nothing
     call BJDebugMsg(""never"")
 endfunction
-function Add takes integer amount, integer times returns integer
-    return amount * times
+function Add takes integer amount, integer max_units returns integer
+    return amount * max_units
 endfunction
 function main takes nothing returns nothing
-    set udg_Count = Add(udg_Count, MAX_UNITS)
+    set udg_Count = Add(udg_count, MAX_UNITS)
 endfunction
 ");
             Assert.Matches(@"^globals
 integer ([a-zA-Z]) = 0
+integer ([a-zA-Z]) = 1
 endglobals
-function ([a-zA-Z]) takes integer amount, integer times returns integer
-return amount \* times
+function ([a-zA-Z]) takes integer amount, integer max_units returns integer
+return amount \* max_units
 endfunction
 function main takes nothing returns nothing
-set \1 = \2 \( \1 , 12 \)
+set \1 = \3 \( \2 , 12 \)
 endfunction
 $", output);
         }
@@ -122,6 +124,16 @@ $", output);
             Assert.DoesNotContain("if", names);
             Assert.DoesNotContain("or", names);
             Assert.DoesNotContain("ab", names);
+        }
+        [Fact]
+        public void OldShortNamesMakeTheNewNamesLonger() {
+            Dictionary<string, jcGlobal> globals = new Dictionary<string, jcGlobal>();
+            foreach (char c in "abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRS") {
+                globals.Add(c.ToString(), new jcGlobal(false, "integer", false, c.ToString(), null));
+            }
+            jcDesobjusificator desobjusificated = new jcDesobjusificator(globals, new Dictionary<string, jcFunction>());
+            Assert.Equal(45, desobjusificated.Globals.Count);
+            Assert.All(desobjusificated.Globals.Keys, name => Assert.Equal(2, name.Length));
         }
     }
 }

@@ -20,10 +20,11 @@ namespace JassOptimizer.Tests {
         }
         [Fact]
         public void KeepsTheLastLineWithoutNewlineAndDropsComments() {
-            jcLine[] lines = new jcParser("globals // start\n\n  // note\nendglobals").Lines;
-            Assert.Equal(2, lines.Length);
+            jcLine[] lines = new jcParser("globals // start\n\n  // note\nstring s = \"http://x\" + \"//\" // url\nendglobals").Lines;
+            Assert.Equal(3, lines.Length);
             Assert.Equal(new[] { "globals" }, lines[0].Words);
-            Assert.Equal(new[] { "endglobals" }, lines[1].Words);
+            Assert.Equal(new[] { "string", "s", "=", "\"http://x\"", "+", "\"//\"" }, lines[1].Words);
+            Assert.Equal(new[] { "endglobals" }, lines[2].Words);
         }
     }
 }

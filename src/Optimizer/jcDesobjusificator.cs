@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Collections.Specialized;
 using JassOptimizer.CodeElements;
 
 namespace JassOptimizer {
@@ -13,26 +12,28 @@ namespace JassOptimizer {
             this.Globals = new Dictionary<string, jcGlobal>();
             this.Functions = new Dictionary<string, jcFunction>();
             long n = globals.Count;
-            List<string> reserved = new List<string>(KEYWORDS);
+            List<string> reserved = new List<string>(KEYWORDS.Concat(globals.Keys));
             foreach (jcFunction a in functions.Values) {
                 if (a.Parameters != null) {
                     reserved.AddRange(a.Parameters.Select(p => p.Name));
                 }
                 if (a.Name != "main" && a.Name != "config") {
                     n++;
+                    reserved.Add(a.Name);
                 }
                 if (a.Locals != null) {
                     n += a.Locals.Length;
+                    reserved.AddRange(a.Locals.Select(l => l.Name));
                 }
             }
             int power = Convert.ToInt32(Math.Log(Math.Max(n, 1), Math.E) / Math.Log(52, Math.E));
             if (power < 1) {
                 power = 1;
             }
-            while (Math.Pow(52, power) <= n + reserved.Count(r => r.Length == power)) {
+            while (Math.Pow(52, power) <= n + reserved.Distinct().Count(r => r.Length == power)) {
                 power++;
             }
-            StringDictionary renamed = new StringDictionary();
+            Dictionary<string, string> renamed = new Dictionary<string, string>();
             foreach (jcGlobal global in globals.Values) {
                 if (!renamed.ContainsKey(global.Name)) {
                     renamed.Add(global.Name, generateName(power, renamed, reserved));
@@ -153,7 +154,7 @@ namespace JassOptimizer {
                 }
             }
         }
-        private static string generateName(int length, StringDictionary used, List<string> reserved) {
+        private static string generateName(int length, Dictionary<string, string> used, List<string> reserved) {
             Random r = new Random();
             string result = "";
             do {

@@ -36,8 +36,19 @@ namespace JassOptimizer {
                         all = null;
                         continue;
                     }
-                    if (t.Contains("//")) {
-                        p = t.IndexOf("//");
+                    p = -1;
+                    for (int q = 0; q < t.Length - 1 && p < 0; q++) {
+                        if (t[q] == '"' || t[q] == '\'') {
+                            for (char c = t[q++]; q < t.Length && t[q] != c; q++) {
+                                if (t[q] == '\\') {
+                                    q++;
+                                }
+                            }
+                        } else if (t[q] == '/' && t[q + 1] == '/') {
+                            p = q;
+                        }
+                    }
+                    if (p >= 0) {
                         t = t.Substring(0, p).Trim();
                         if (String.IsNullOrEmpty(t)) {
                             all = null;

@@ -60,7 +60,7 @@ namespace JassOptimizer {
                 Console.WriteLine();
                 WriteColored(ConsoleColor.Red, ConsoleColor.White, new string [] { "ATTENTION: ONLY USE VALID CODE WITHOUT SYNTAX-ERRORS!!" }, false);
                 Console.WriteLine();
-                inputName = Console.ReadLine();
+                inputName = Console.ReadLine()?.Trim('"');
                 if (Path.GetExtension(inputName) != ".j") {
                     Console.WriteLine("can't use file at path \"" + inputName + "\"");
                     Console.WriteLine("file is not an .j - file");
@@ -157,6 +157,8 @@ namespace JassOptimizer {
                 Console.WriteLine();
                 Console.WriteLine();
                 Console.WriteLine("Press any key to exit");
+                Console.ReadKey(true);
+                return;
             }
             WriteColored(ConsoleColor.Red, ConsoleColor.White, new string[] { "Disclaimer:", "this software is contributed \"as it is\"", "the author is not responsible for any harm or damage caused by it", "IF YOU FIND ANY BUGS, PLEASE REPORT THEM" }, true);
             Console.WriteLine();
