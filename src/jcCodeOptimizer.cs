@@ -157,7 +157,7 @@ namespace JassOptimizer
                     if (f.Code[i].Words != null && f.Code[i].Words.Length > 0)
                     {
                         List<string> cline = new List<string>();
-                        int usedFunctionPos = -1;
+                        int uselessFunctionPos = -1;
                         
                         for (int j = 0; j < f.Code[i].Words.Length; ++j)
                         {
@@ -165,7 +165,7 @@ namespace JassOptimizer
                             
                             if (j + 1 < f.Code[i].Words.Length && uf.Contains(f.Code[i].Words[j]) && f.Code[i].Words[j + 1] == "(" && NoSpecialChars(f.Code[i].Words[j]))
                             {
-                                usedFunctionPos = j;
+                                uselessFunctionPos = j;
                                 break;
                             }
                             else
@@ -178,7 +178,7 @@ namespace JassOptimizer
                             }
                         }
 
-                        if (usedFunctionPos == -1)
+                        if (uselessFunctionPos == -1)
                         {
                             //no call of useless function
 
@@ -187,9 +187,9 @@ namespace JassOptimizer
                         }
                         else
                         {
-                            //call usedFunction
+                            //call of useless function
 
-                            jcFunction tar = origFunctions[f.Code[i].Words[usedFunctionPos]];
+                            jcFunction tar = origFunctions[f.Code[i].Words[uselessFunctionPos]];
                             if (tar.Parameters != null && tar.Parameters.Length > 0)
                             {
                                 int subBracketsCount = 0;
@@ -197,7 +197,7 @@ namespace JassOptimizer
                                 cline.Clear();
                                 cline.Add("call");
 
-                                for (int j = usedFunctionPos + 2; j < f.Code[i].Words.Length; ++j)
+                                for (int j = uselessFunctionPos + 2; j < f.Code[i].Words.Length; ++j)
                                 {
                                     string word = f.Code[i].Words[j];
                                     if (ig.ContainsKey(word))

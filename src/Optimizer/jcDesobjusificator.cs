@@ -13,17 +13,17 @@ namespace JassOptimizer {
             this.Functions = new Dictionary<string, jcFunction>();
             long n = globals.Count;
             List<string> reserved = new List<string>(KEYWORDS.Concat(globals.Keys));
-            foreach (jcFunction a in functions.Values) {
-                if (a.Parameters != null) {
-                    reserved.AddRange(a.Parameters.Select(p => p.Name));
+            foreach (jcFunction function in functions.Values) {
+                if (function.Parameters != null) {
+                    reserved.AddRange(function.Parameters.Select(p => p.Name));
                 }
-                if (a.Name != "main" && a.Name != "config") {
+                if (function.Name != "main" && function.Name != "config") {
                     n++;
-                    reserved.Add(a.Name);
+                    reserved.Add(function.Name);
                 }
-                if (a.Locals != null) {
-                    n += a.Locals.Length;
-                    reserved.AddRange(a.Locals.Select(l => l.Name));
+                if (function.Locals != null) {
+                    n += function.Locals.Length;
+                    reserved.AddRange(function.Locals.Select(l => l.Name));
                 }
             }
             int power = Convert.ToInt32(Math.Log(Math.Max(n, 1), Math.E) / Math.Log(52, Math.E));

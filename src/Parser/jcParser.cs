@@ -23,7 +23,7 @@ namespace JassOptimizer {
             code += "\n";
             List<jcLine> lines = new List<jcLine>();
             jcLine line = null;
-            string t = null;
+            string text = null;
             string all = null;
             int length = code.Length;
             int row = 0;
@@ -31,31 +31,31 @@ namespace JassOptimizer {
             for (int i = 0; i < length; i++) {
                 if (code[i] == '\n') {
                     row++;
-                    t = (all ?? "").Trim();
-                    if (String.IsNullOrEmpty(t)) {
+                    text = (all ?? "").Trim();
+                    if (String.IsNullOrEmpty(text)) {
                         all = null;
                         continue;
                     }
                     p = -1;
-                    for (int q = 0; q < t.Length - 1 && p < 0; q++) {
-                        if (t[q] == '"' || t[q] == '\'') {
-                            for (char c = t[q++]; q < t.Length && t[q] != c; q++) {
-                                if (t[q] == '\\') {
+                    for (int q = 0; q < text.Length - 1 && p < 0; q++) {
+                        if (text[q] == '"' || text[q] == '\'') {
+                            for (char c = text[q++]; q < text.Length && text[q] != c; q++) {
+                                if (text[q] == '\\') {
                                     q++;
                                 }
                             }
-                        } else if (t[q] == '/' && t[q + 1] == '/') {
+                        } else if (text[q] == '/' && text[q + 1] == '/') {
                             p = q;
                         }
                     }
                     if (p >= 0) {
-                        t = t.Substring(0, p).Trim();
-                        if (String.IsNullOrEmpty(t)) {
+                        text = text.Substring(0, p).Trim();
+                        if (String.IsNullOrEmpty(text)) {
                             all = null;
                             continue;
                         }
                     }
-                    line = new jcLine(t, row);
+                    line = new jcLine(text, row);
                     if (line != null && line.Words != null) {
                         lines.Add(line);
                     }

@@ -53,7 +53,7 @@ namespace JassOptimizer {
             Console.Title = "JassOptimizer " + Assembly.GetExecutingAssembly().GetName().Version.ToString();
             string unoptimized = null;
             string inputName = null;
-            long inputLenght = 0;
+            long inputLength = 0;
             long outputLength = 0;
             while (unoptimized == null) {
                 Console.WriteLine("Enter path or drop file to optimize:");
@@ -69,7 +69,7 @@ namespace JassOptimizer {
                 } else {
                     try {
                         unoptimized = File.ReadAllText(inputName, System.Text.Encoding.UTF8);
-                        inputLenght = new FileInfo(inputName).Length;
+                        inputLength = new FileInfo(inputName).Length;
                         if (String.IsNullOrEmpty(unoptimized)) {
                             Console.WriteLine("can't use file at path \"" + inputName + "\"");
                             Console.WriteLine("the file is empty");
@@ -173,9 +173,9 @@ namespace JassOptimizer {
             Console.WriteLine("Input:  \"" + inputName + "\"");
             Console.WriteLine("Output: \"" + outputName + "\"");
             Console.WriteLine();
-            Console.WriteLine("Unoptimized: " + (inputLenght) + " bytes");
+            Console.WriteLine("Unoptimized: " + (inputLength) + " bytes");
             Console.WriteLine("Optimized:   " + (outputLength) + " bytes");
-            Console.WriteLine("Saved        " + (inputLenght - outputLength) + " bytes");
+            Console.WriteLine("Saved        " + (inputLength - outputLength) + " bytes");
             Console.WriteLine();
             Console.WriteLine("please check the file afterwards with some jass - compiler");
             Console.WriteLine("if there are any new errors, please post both scripts and a list of all new errors");
