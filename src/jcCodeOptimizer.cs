@@ -195,7 +195,7 @@ namespace JassOptimizer
                                 int subBracketsCount = 0;
                                 bool lineFound = false;
                                 cline.Clear();
-                                cline.Add("call");
+                                cline.Add(jcCode.CALL);
 
                                 for (int j = uselessFunctionPos + 2; j < f.Code[i].Words.Length; ++j)
                                 {
@@ -223,7 +223,7 @@ namespace JassOptimizer
                                             subBracketsCount = 0;
                                             lineFound = false;
                                             cline.Clear();
-                                            cline.Add("call");
+                                            cline.Add(jcCode.CALL);
                                         }
                                     }
                                 }
